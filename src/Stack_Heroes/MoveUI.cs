@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class MoveUI : MonoBehaviour {
+
+    public delegate void ResultDelegate();
+    public ResultDelegate resultDelegate;
+
+    public void OnClickMove()
+    {
+        if (resultDelegate != null)
+        {
+            resultDelegate();
+        }
+    }
+}
