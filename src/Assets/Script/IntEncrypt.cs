@@ -11,7 +11,7 @@ public class IntEncrypt
 	bool m_bSave_Load ;
 	string m_szKey = string.Empty;
 
-	public IntEncrypt(int iDefault, string szKey, bool bSave_Load)
+	public IntEncrypt(int iDefault, string szKey, bool bSave_Load = true)
 	{
 		m_iDefault = iDefault;
 		m_szKey = szKey;

@@ -11,7 +11,7 @@ public class StringEncrypt {
 	string defaultString = string.Empty;
 	string key = string.Empty;
 	
-	public StringEncrypt(string _defaultString, string _key, bool _isSaveLoad) {
+	public StringEncrypt(string _defaultString, string _key, bool _isSaveLoad = true) {
 		defaultString = _defaultString;
 		key = _key;
 		isSaveLoad = _isSaveLoad;
