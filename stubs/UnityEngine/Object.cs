@@ -69,9 +69,9 @@ namespace UnityEngine
 		internal Component Find(System.Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
 
 		// Without asset files, a component that a prefab or scene would have held is added when first asked for.
-		public T GetComponent<T>() where T : Component => (T)Find(typeof(T)) ?? AddComponent<T>();
+		public T GetComponent<T>() where T : Component => (T)(Find(typeof(T)) ?? Engine.AddMissing(this, typeof(T)));
 
-		public T GetComponentInChildren<T>() where T : Component => GetComponentsInChildren<T>().FirstOrDefault() ?? AddComponent<T>();
+		public T GetComponentInChildren<T>() where T : Component => GetComponentsInChildren<T>().FirstOrDefault() ?? (T)Engine.AddMissing(this, typeof(T));
 
 		public T[] GetComponentsInChildren<T>() where T : Component => Descendants().SelectMany(g => g.components.OfType<T>()).Where(c => !c.destroyed).ToArray();
 
