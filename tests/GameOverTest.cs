@@ -1,3 +1,4 @@
+using TapjoyUnity;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -58,6 +59,24 @@ public class GameOverTest : GameTest
 		FallToGameOver();
 		Host.Click("GameOver", "OnClickMain");
 		Assert.NotNull(Host.Find("Main"));
+	}
+
+	[Fact]
+	public void TheGameOverScreensTimeBonusAndOfferWallAddTheirPoints()
+	{
+		DataControl.BonusPoint = 100;
+		StartGame();
+		FallToGameOver();
+		Host.Click("MoveTimeEventActive", "OnClickMove");
+		Host.Wait(0.1f);
+		Assert.Equal(130, DataControl.BonusPoint);
+		Assert.Equal("6:00:00", Find<Text>("TimeText").text);
+
+		Tapjoy.AwardCurrency(40);
+		Host.Click("MoveTapjoy", "OnClickMove");
+		Host.Wait(0.2f);
+		Assert.Equal(170, DataControl.BonusPoint);
+		Assert.Equal("170", Find<Text>("PointText").text);
 	}
 
 	// The interstitial comes at the first game over that is not a best, then at every third.
