@@ -13,59 +13,47 @@ public class PrefabControl : MonoBehaviour
 	}
 
 	// 오버레이를 뒤에 깔고 팝업 생성
-	static GameObject MakePopup(Transform parent, string name, out GameObject overlay)
+	static GameObject MakePopup<T>(Transform parent, string name, System.Action<T, GameObject> setOverlay) where T : Component
 	{
-		overlay = MakeOverlay(parent);
-		return Factory.MakePrefab(parent, name);
+		GameObject overlay = MakeOverlay(parent);
+		GameObject obj = Factory.MakePrefab(parent, name);
+		setOverlay(obj.GetComponent<T>(), overlay);
+		return obj;
 	}
 
 	public static GameObject MakeGameOver(Transform parent)
 	{
-		GameObject obj = MakePopup(parent, "GameOver", out GameObject overlay);
-		obj.GetComponent<GameOver>().overlay = overlay;
-		return obj;
+		return MakePopup<GameOver>(parent, "GameOver", (popup, overlay) => popup.overlay = overlay);
 	}
 
 	public static GameObject MakeContinue(Transform parent)
 	{
-		GameObject obj = MakePopup(parent, "Continue", out GameObject overlay);
-		obj.GetComponent<Continue>().overlay = overlay;
-		return obj;
+		return MakePopup<Continue>(parent, "Continue", (popup, overlay) => popup.overlay = overlay);
 	}
 
 	public static GameObject MakeBuyPoint(Transform parent)
 	{
-		GameObject obj = MakePopup(parent, "BuyPoint", out GameObject overlay);
-		obj.GetComponent<BuyPoint>().overlay = overlay;
-		return obj;
+		return MakePopup<BuyPoint>(parent, "BuyPoint", (popup, overlay) => popup.overlay = overlay);
 	}
 
 	public static GameObject MakeSelectCharacter(Transform parent)
 	{
-		GameObject obj = MakePopup(parent, "SelectCharacter", out GameObject overlay);
-		obj.GetComponent<SelectCharacter>().overlay = overlay;
-		return obj;
+		return MakePopup<SelectCharacter>(parent, "SelectCharacter", (popup, overlay) => popup.overlay = overlay);
 	}
 
 	public static GameObject MakeNewRecord(Transform parent)
 	{
-		GameObject obj = MakePopup(parent, "NewRecord", out GameObject overlay);
-		obj.GetComponent<NewRecord>().overlay = overlay;
-		return obj;
+		return MakePopup<NewRecord>(parent, "NewRecord", (popup, overlay) => popup.overlay = overlay);
 	}
 
 	public static GameObject MakeGameQuit(Transform parent)
 	{
-		GameObject obj = MakePopup(parent, "GameQuit", out GameObject overlay);
-		obj.GetComponent<GameQuit>().overlay = overlay;
-		return obj;
+		return MakePopup<GameQuit>(parent, "GameQuit", (popup, overlay) => popup.overlay = overlay);
 	}
 
 	public static GameObject MakeJalterenGameAds(Transform parent)
 	{
-		GameObject obj = MakePopup(parent, "JalterenGameAds", out GameObject overlay);
-		obj.GetComponent<JalterenGameAds>().overlay = overlay;
-		return obj;
+		return MakePopup<JalterenGameAds>(parent, "JalterenGameAds", (popup, overlay) => popup.overlay = overlay);
 	}
 
 	public static GameObject MakeGetCharacter(Transform parent)
