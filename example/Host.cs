@@ -16,6 +16,7 @@ public static class Host
 {
 	public static void Main(string[] args)
 	{
+		PlayerPrefs.UseFile("playerprefs.json");
 		Setup();
 		SceneManager.LoadScene("Logo");
 		string line;
@@ -34,7 +35,7 @@ public static class Host
 					case "key": Key(words[1]); break;
 					case "hit": Hit(words[1]); break;
 					case "show": Console.Write(Show()); break;
-					case "quit": return;
+					case "quit": Application.Quit(); break;
 					default: Console.WriteLine("commands: wait S, click OBJECT METHOD, drag OBJECT DX, key NAME, hit NAME, show, quit"); break;
 				}
 			}
@@ -43,13 +44,20 @@ public static class Host
 				Console.WriteLine("! " + (e.InnerException ?? e).Message);
 			}
 		}
+		// The app is closed, as Unity closes it: the scripts' OnApplicationQuit runs.
+		if (!Engine.HasQuit) Application.Quit();
 	}
 
 	// What the scene files and the prefab files would hold.
 	public static void Setup()
 	{
 		SceneManager.Register("Logo", new[] { typeof(Logo) });
-		SceneManager.Register("Main", new[] { typeof(Main) });
+		SceneManager.Register("Main", new[] { typeof(Main) }, roots =>
+		{
+			Main main = roots[0].GetComponent<Main>();
+			main.androidRecommend = "YOUR_ANDROID_PACKAGE";
+			main.iosRecommend = "YOUR_IOS_APP_ID";
+		});
 		SceneManager.Register("Game", new[] { typeof(Game) }, roots =>
 		{
 			Map map = roots[0].GetComponentInChildren<Map>();
@@ -69,6 +77,11 @@ public static class Host
 			text.transform.SetParent(buyPoint.transform);
 			buyPoint.buyButtonText[i] = text.AddComponent<Text>();
 		}
+
+		// The friend's profile picture, which Game.SetPicture looks for by name.
+		GameObject picture = new GameObject("Picture");
+		picture.transform.SetParent(Resources.Load<GameObject>("Prefab/FriendScore").transform);
+		picture.AddComponent<SpriteRenderer>();
 	}
 
 	public static void Wait(float seconds)

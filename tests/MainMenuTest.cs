@@ -31,7 +31,7 @@ public class MainMenuTest : GameTest
 
 		Assert.True(DataControl.GetUsableCharacter(3));
 		Assert.True(DataControl.GetUsableCharacter(4));
-		Assert.Equal(1, Count("OpenURL market://details?id="));
+		Assert.Equal(1, Count("OpenURL market://details?id=YOUR_ANDROID_PACKAGE"));
 		Assert.Equal(1, Count("OpenURL http://moreapps.example/moreapps.php"));
 	}
 

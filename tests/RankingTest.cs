@@ -32,6 +32,28 @@ public class RankingTest : GameTest
 	}
 
 	[Fact]
+	public void AfterAFacebookLoginTheFriendListShowsTheFriendsBestFirst()
+	{
+		StartToMain();
+		foreach (string[] friend in new[] { new[] { "100000000000003", "25" }, new[] { "100000000000002", "40" } })
+			NetworkControl.SendRegist(item =>
+			{
+				NetworkControl.SendFacebook(item["UID"].ToString(), friend[0], "Friend " + friend[1]);
+				NetworkControl.SendHighScore(item["UID"].ToString(), int.Parse(friend[1]));
+			});
+		FacebookControl.Login();
+		Host.Wait(0.1f);
+
+		Engine.Reset(keepPlayerPrefs: true);
+		Host.Setup();
+		StartToMain();
+		Host.Click("Main", "OnClickRankButton");
+		Host.Wait(0.1f);
+		string[] names = Host.Find("FriendScroll").GetComponentsInChildren<RankSlot>().Select(s => s.nameText.text).ToArray();
+		Assert.Equal(new[] { "Friend 40", "Friend 25" }, names.Where(n => n.StartsWith("Friend")));
+	}
+
+	[Fact]
 	public void WithoutAUidTheRankButtonOpensTheConnectionError()
 	{
 		UseServer(StoppedServer());

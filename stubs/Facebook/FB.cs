@@ -1,5 +1,6 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity), a sign-in service that cannot be reached here.
-// A plain stand-in: it logs in one local user who has no friends; every callback comes from the next frame.
+// A plain stand-in: it logs in one local user with two friends; every callback comes from the next frame. As the SDK
+// keeps its token in the app's preferences, the login is kept under a PlayerPrefs key and lasts across a restart.
 // Profile pictures are not its business: FacebookControl fetches them over WWW from the server stand-in.
 using System.Collections.Generic;
 using UnityEngine;
@@ -39,6 +40,7 @@ namespace Facebook.Unity
 	{
 		const string localUserId = "100000000000001";
 		const string localUserName = "Local Player";
+		const string tokenKey = "Facebook.AccessToken";
 
 		static FB()
 		{
@@ -58,6 +60,8 @@ namespace Facebook.Unity
 			Engine.Later(() =>
 			{
 				IsInitialized = true;
+				string userId = PlayerPrefs.GetString(tokenKey);
+				if (userId != "") AccessToken.CurrentAccessToken = new AccessToken { UserId = userId };
 				onInitComplete();
 			});
 		}
@@ -69,18 +73,23 @@ namespace Facebook.Unity
 			Engine.Later(() =>
 			{
 				AccessToken.CurrentAccessToken = new AccessToken { UserId = localUserId };
+				PlayerPrefs.SetString(tokenKey, localUserId);
 				callback(new Result { RawResult = "{}" });
 			});
 		}
 
-		public static void LogOut() => AccessToken.CurrentAccessToken = null;
+		public static void LogOut()
+		{
+			AccessToken.CurrentAccessToken = null;
+			PlayerPrefs.SetString(tokenKey, "");
+		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
 		{
 			Result result = new Result();
 			if (!IsLoggedIn) result.Error = "not logged in";
 			else if (query == "/me") result.RawResult = "{\"id\":\"" + localUserId + "\",\"name\":\"" + localUserName + "\"}";
-			else if (query == "/me/friends") result.RawResult = "{\"data\":[]}";
+			else if (query == "/me/friends") result.RawResult = "{\"data\":[{\"id\":\"100000000000002\",\"name\":\"Friend Two\"},{\"id\":\"100000000000003\",\"name\":\"Friend Three\"}]}";
 			else result.Error = "unknown query " + query;
 			Engine.Later(() => callback(result));
 		}

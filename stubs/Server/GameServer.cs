@@ -1,6 +1,8 @@
 // Stand-in for the Stack Heroes game server and the promotion server, which cannot be reached here.
 // A plain console program on a loopback port (its argument). The game reaches it through http_proxy, so it answers
-// by the last part of the path, whatever the host. Users live in memory; every answer is computed from what was sent.
+// by the last part of the path, whatever the host. Users live in memory and, where a file is named (users.json beside
+// the log, from Main), are read from it at the start and written to it after each change. Every answer is computed from
+// what was sent.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,6 +10,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
 
@@ -27,25 +30,29 @@ public class GameServer
 		public int best;
 		public DateTime timeEventDue = DateTime.UtcNow;
 		public bool giftTaken, specialTaken;
-		public readonly List<string> products = new List<string>();
-		public readonly Dictionary<string, string> values = new Dictionary<string, string>();
+		public List<string> products = new List<string>();
+		public Dictionary<string, string> values = new Dictionary<string, string>();
 	}
 
 	readonly TcpListener listener;
+	static readonly JsonSerializerOptions usersFormat = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
 	readonly Dictionary<string, User> users = new Dictionary<string, User>();
+	readonly string usersFile;
 	int promotionClicks;
 
 	public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
 
 	public static void Main(string[] args)
 	{
-		GameServer server = new GameServer(args.Length > 0 ? int.Parse(args[0]) : 8642);
+		GameServer server = new GameServer(args.Length > 0 ? int.Parse(args[0]) : 8642, "users.json");
 		Console.WriteLine("Stack Heroes server stand-in on 127.0.0.1:" + server.Port);
 		Thread.Sleep(Timeout.Infinite);
 	}
 
-	public GameServer(int port)
+	public GameServer(int port, string usersFile = null)
 	{
+		this.usersFile = usersFile;
+		if (usersFile != null && File.Exists(usersFile)) users = JsonSerializer.Deserialize<Dictionary<string, User>>(File.ReadAllText(usersFile), usersFormat);
 		listener = new TcpListener(IPAddress.Loopback, port);
 		listener.Start();
 		new Thread(Accept) { IsBackground = true }.Start();
@@ -95,7 +102,11 @@ public class GameServer
 				JsonObject result;
 				try
 				{
-					lock (users) result = Answer(name, JsonNode.Parse(length > 0 ? Encoding.UTF8.GetString(body) : "{}").AsObject());
+					lock (users)
+					{
+						result = Answer(name, JsonNode.Parse(length > 0 ? Encoding.UTF8.GetString(body) : "{}").AsObject());
+						if (usersFile != null) File.WriteAllText(usersFile, JsonSerializer.Serialize(users, usersFormat));
+					}
 				}
 				catch (Exception e)
 				{

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -118,10 +119,20 @@ namespace UnityEngine
 		public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
 	}
 
-	// In memory, for the life of the process; a reset of the engine may keep them.
+	// In memory, for the life of the process; a reset of the engine may keep them. Where the host names a file, as a
+	// device keeps them, they are read from it and written to it by Save(): a JSON object, key -> number or string.
 	public static class PlayerPrefs
 	{
 		static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
+		static string file;
+
+		public static void UseFile(string path)
+		{
+			file = path;
+			if (!File.Exists(path)) return;
+			foreach (KeyValuePair<string, JsonElement> p in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(path)))
+				prefs[p.Key] = p.Value.ValueKind == JsonValueKind.Number ? p.Value.GetInt32() : p.Value.GetString();
+		}
 
 		public static bool HasKey(string key) => prefs.ContainsKey(key);
 		public static int GetInt(string key, int defaultValue = 0) => prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
@@ -129,7 +140,10 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue = "") => prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 		public static void SetString(string key, string value) => prefs[key] = value;
 		public static void DeleteAll() => prefs.Clear();
-		public static void Save() { }
+		public static void Save()
+		{
+			if (file != null) File.WriteAllText(file, JsonSerializer.Serialize(prefs, new JsonSerializerOptions { WriteIndented = true }));
+		}
 	}
 
 	public enum KeyCode { Escape }
