@@ -11,6 +11,7 @@ public class GameOverTest : GameTest
 		StartGame();
 		Fly(1.5f);
 		FallToGameOver();
+		Host.Wait(0.5f);
 		int best = DataControl.BestScore;
 		Assert.True(best > 0);
 		Assert.Equal(0, DataControl.Score);

@@ -75,5 +75,10 @@ public class PlayTest : GameTest
 			if (i > 0) Assert.NotEqual(levels[i - 1], levels[i]);
 		}
 		Assert.Equal(int.Parse(levels[10].Substring(5).Replace("_", "00")), DataControl.LevelInfo);
+
+		// A level of one kind is made again each time it comes.
+		Host.Find("Map").GetComponent<Map>().levelCount[2] = 1;
+		for (int i = 0; i < 2; i++) Host.Hit(Levels().Last());
+		Assert.Equal(new[] { "Level3_1", "Level3_1" }, Levels().Skip(12));
 	}
 }

@@ -21,4 +21,13 @@ public class SavedDataTest : GameTest
 		Assert.Equal(0, DataControl.BestScore);
 		Assert.Equal(321, DataControl.BonusPoint);
 	}
+
+	// A value kept only in memory, not in PlayerPrefs, reads back as it was set.
+	[Fact]
+	public void AnUnsavedValueReadsBackAsSet()
+	{
+		StringEncrypt unsaved = new StringEncrypt("0", "unsaved", false);
+		unsaved.Set("abc");
+		Assert.Equal("abc", unsaved.Get());
+	}
 }

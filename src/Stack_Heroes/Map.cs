@@ -160,7 +160,7 @@ public class Map : MonoBehaviour
 
     private int GetCreateIndex(int level)
     {
-        if (levelCount[level - 1] == 0)
+        if (levelCount[level - 1] <= 1)
         {
             return 1;
         }

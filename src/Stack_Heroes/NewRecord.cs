@@ -24,7 +24,7 @@ public class NewRecord : MonoBehaviour {
     private int afterRank;
     private int afterScore;
 
-    private bool isRankAni = true;
+    private bool isRankAni = false;
     private float playTime;
 
     public void SetBestInfo(JsonData item)

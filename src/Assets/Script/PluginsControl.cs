@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Text;
 
 public class PluginsControl : MonoBehaviour {
@@ -41,7 +42,11 @@ public class PluginsControl : MonoBehaviour {
 	public static void SendAdwordsPurchase() {
 		StringBuilder url = new StringBuilder();
 		url.AppendFormat("http://www.googleadservices.com/pagead/conversion/{0}/?label={1}&bundleid={2}&rdid={3}&idtype=advertisingid", Inst.trakingId, Inst.conversionLabel, Inst.packageName, Inst.adId);
-		WWW www = new WWW(url.ToString());
+		Inst.StartCoroutine(Inst.CoroutineSend(new WWW(url.ToString())));
+	}
+
+	IEnumerator CoroutineSend(WWW www) {
+		yield return www;
 		Debug.Log("SendAdwordsPurchase: " + (www.error == null ? "sent" : www.error));
 		www.Dispose();
 	}

@@ -32,7 +32,7 @@ public class NetworkLib : MonoBehaviour {
 
 	IEnumerator CoroutineSend(WWW www, Func<bool> result, ResultDelegate errorDelegate) {
 		float playTime = 0f;
-		yield return www;
+		yield return null;
 		while (!www.isDone && playTime < timeOut) {
 			playTime += Time.deltaTime;
 			yield return null;

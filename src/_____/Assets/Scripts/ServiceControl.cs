@@ -61,7 +61,9 @@ public class ServiceControl : MonoBehaviour {
 			networkLib.Send (mainPath + path, data, resultDelegate, errorDelegate);
 		} else {
 			Destroy(obj);
-			errorDelegate();
+			if (errorDelegate != null) {
+				errorDelegate();
+			}
 		}
 	}
 
@@ -73,7 +75,9 @@ public class ServiceControl : MonoBehaviour {
 			networkLib.Send (path, resultDelegate, errorDelegate);
 		} else {
 			Destroy(obj);
-			errorDelegate();
+			if (errorDelegate != null) {
+				errorDelegate();
+			}
 		}
 	}
 }

@@ -51,8 +51,8 @@ public class StringEncrypt {
 	public void SaveData() {
 		if (isSaveLoad) {
 			PlayerPrefs.SetString(key, originData);
-			checkData.Set(CreateEncryptKey(originData));
 		}
+		checkData.Set(CreateEncryptKey(originData));
 	}
 
 	public string Get() {

@@ -111,7 +111,7 @@ public class TapjoyControl : MonoBehaviour {
 			spendCurrency.Set(currency);
 			Tapjoy.SpendCurrency (currency);
 		} else {
-			ExcuteResultDelegateInt (0);
+			EndGetCurrency (0);
 		}
 	}
 

@@ -41,7 +41,7 @@ public class SpriteAnimation : MonoBehaviour
 			currentIndex++;
 			if (currentIndex == spriteList.Count)
 			{
-				currentIndex = spriteList.Count - 2;
+				currentIndex = spriteList.Count > 1 ? spriteList.Count - 2 : 0;
 				isPlus = false;
 			}
 		}
@@ -50,7 +50,7 @@ public class SpriteAnimation : MonoBehaviour
 			currentIndex--;
 			if (currentIndex < 0)
 			{
-				currentIndex = 1;
+				currentIndex = spriteList.Count > 1 ? 1 : 0;
 				isPlus = true;
 			}
 		}
