@@ -461,7 +461,7 @@ public class Game : MonoBehaviour
 	{
 		var list = new List<int>();
 		for (int i = 1, iz = DataControl.MaxCharacter; i < iz; i++) {
-			if (i != 2 && i != 3 && i != 4) {
+			if (i != (int)DataControl.SpecialCharacter.fblogin && i != (int)DataControl.SpecialCharacter.rate && i != (int)DataControl.SpecialCharacter.fblike) {
 				list.Add (i);
 			}
 		}

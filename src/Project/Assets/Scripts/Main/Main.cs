@@ -261,14 +261,14 @@ public class Main : MonoBehaviour
 		linkUrl.AppendFormat("market://details?id={0}", DataControl.AndroidRecommend);
 		Application.OpenURL(linkUrl.ToString());
 		
-		DataControl.SetUsableCharacter(3);
+		DataControl.SetUsableCharacter((int)DataControl.SpecialCharacter.rate);
 	}
 	
 	public void OnClickLike()
 	{
 		Application.OpenURL("https://www.facebook.com/profile.php?id=YOUR_PAGE_ID");
 		
-		DataControl.SetUsableCharacter(4);
+		DataControl.SetUsableCharacter((int)DataControl.SpecialCharacter.fblike);
 	}
 	
 	public void OnClickMoreApps()

@@ -194,13 +194,13 @@ public class SelectCharacter : MonoBehaviour
 			
 			switch (selectCharacter)
 			{
-			case 2:
+			case (int)DataControl.SpecialCharacter.fblogin:
 				selectButtonImage.sprite = Factory.CreateSprite("Game/bt_fblogin");
 				break;
-			case 3:
+			case (int)DataControl.SpecialCharacter.rate:
 				selectButtonImage.sprite = Factory.CreateSprite("Game/bt_rate");
 				break;
-			case 4:
+			case (int)DataControl.SpecialCharacter.fblike:
 				selectButtonImage.sprite = Factory.CreateSprite("Game/bt_fblike");
 				break;
 			default:
@@ -230,13 +230,13 @@ public class SelectCharacter : MonoBehaviour
 		{
 			switch (selectCharacter)
 			{
-			case 2:
+			case (int)DataControl.SpecialCharacter.fblogin:
 				OpenFacebookLogin();
 				break;
-			case 3:
+			case (int)DataControl.SpecialCharacter.rate:
 				OpenRate();
 				break;
-			case 4:
+			case (int)DataControl.SpecialCharacter.fblike:
 				OpenFbLike();
 				break;
 			}
@@ -437,7 +437,7 @@ public class SelectCharacter : MonoBehaviour
 	{
 		if (result)
 		{
-			SetUsableCharacter(2);
+			SetUsableCharacter((int)DataControl.SpecialCharacter.fblogin);
 			DataControl.ClearFriendData();
 			DataControl.LoadFriendData(CallbackLoadFriendData);
 		}
@@ -465,14 +465,14 @@ public class SelectCharacter : MonoBehaviour
 		linkUrl.AppendFormat("market://details?id={0}", DataControl.AndroidRecommend);
 		Application.OpenURL(linkUrl.ToString());
 		
-		SetUsableCharacter(3);
+		SetUsableCharacter((int)DataControl.SpecialCharacter.rate);
 	}
 	
 	void OpenFbLike()
 	{
 		Application.OpenURL("https://www.facebook.com/profile.php?id=YOUR_PAGE_ID");
 		
-		SetUsableCharacter(4);
+		SetUsableCharacter((int)DataControl.SpecialCharacter.fblike);
 	}
 	
 	void SetUsableCharacter(int index)
