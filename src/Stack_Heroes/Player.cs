@@ -235,7 +235,7 @@ public class Player : MonoBehaviour
             cameraMain.orthographicSize -= 1f * Time.deltaTime;
             if (cameraMain.orthographicSize < minCameraSize)
             {
-                cameraMain.orthographicSize = (float)minCameraSize;
+                cameraMain.orthographicSize = minCameraSize;
             }
         }
     }
@@ -248,7 +248,7 @@ public class Player : MonoBehaviour
             cameraMain.orthographicSize += 1f * Time.deltaTime;
             if (cameraMain.orthographicSize > maxCameraSize)
             {
-                cameraMain.orthographicSize = (float)maxCameraSize;
+                cameraMain.orthographicSize = maxCameraSize;
             }
         }
     }

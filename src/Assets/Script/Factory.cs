@@ -129,14 +129,14 @@ public class Factory : MonoBehaviour
 
 		if (prefabDict.ContainsKey(sb.ToString()))
 		{
-			GameObject prefab = Instantiate(prefabDict[sb.ToString()]) as GameObject;
+			GameObject prefab = Instantiate(prefabDict[sb.ToString()]);
 			prefab.name = prefabDict[sb.ToString()].name;
 			return prefab;
 		}
 		else
 		{
 			prefabDict[sb.ToString()] = Resources.Load<GameObject>(sb.ToString());
-			GameObject prefab = Instantiate(prefabDict[sb.ToString()]) as GameObject;
+			GameObject prefab = Instantiate(prefabDict[sb.ToString()]);
 			prefab.name = prefabDict[sb.ToString()].name;
 			return prefab;
 		}
