@@ -101,8 +101,7 @@ public class FacebookInterstitialAd : MonoBehaviour
 	#endregion
 
 	private bool isAvailableShow(int value){
-		int n = 0;
-		n = PlayerPrefs.GetInt ("numberOfPlayToShowInterstitial", numberOfPlayToShowInterstitial) + 1;
+		int n = PlayerPrefs.GetInt ("numberOfPlayToShowInterstitial", numberOfPlayToShowInterstitial) + 1;
 		if (isLoad && n >= numberOfPlayToShowInterstitial) {
 			n = 0;
 		}

@@ -93,9 +93,9 @@ public class DataControl : MonoBehaviour {
 			if(LevelName.Length<1)return 0;
 			string prefix = "Level";
 			int prefixLength = prefix.Length;
-			string tt = LevelName.Substring(prefixLength, LevelName.Length-prefixLength);
-			string[] ss = tt.Split('_');
-			return (Convert.ToInt32(ss[0]))*1000+(Convert.ToInt32(ss[1]));
+			string levelAndIndex = LevelName.Substring(prefixLength, LevelName.Length-prefixLength);
+			string[] numbers = levelAndIndex.Split('_');
+			return (Convert.ToInt32(numbers[0]))*1000+(Convert.ToInt32(numbers[1]));
      	}
 	}
 	
