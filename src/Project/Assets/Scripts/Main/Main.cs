@@ -225,7 +225,7 @@ public class Main : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Butuk値とserver値とを比べて、もし高い値があったら servr に送る。
+	/// 端末の値とserver値とを比べて、もし高い値があったら server に送る。
 	/// （unity再インストールなどのため）
 	/// </summary>
 	void CheckHighScore(JsonData item)
